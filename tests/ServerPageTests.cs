@@ -188,6 +188,7 @@ public class ServerPageTests
 
         Assert.Equal(good ? (MaterialIconKind.CheckCircle, Brushes.Green) : (MaterialIconKind.AlertCircle, Brushes.Red),
             (server.IsGoodIcon, server.IsGoodColor));
-        Assert.Contains(nameof(Server.IsGoodColor), raised);
+        Assert.Equal(3, raised.Count(name => name == nameof(Server.IsGoodIcon)));
+        Assert.Equal(3, raised.Count(name => name == nameof(Server.IsGoodColor)));
     }
 }
