@@ -92,6 +92,7 @@ public class ServerPageTests
         Assert.Equal(("alpha", "alpha-sftp-pw", "sftp.alpha-shop.example", true),
             (alpha.Instance.SftpUserName, alpha.Instance.SftpPassword, alpha.Instance.SftpHostName, alpha.Instance.SmtpOwn));
         Assert.Equal(new[] { MaterialIconKind.Check, MaterialIconKind.DownloadCircle }, alpha.Plugins.Select(p => p.Icon));
+        Assert.PropertyChanged(alpha.Plugins[1], nameof(Plugin.Icon), () => alpha.Plugins[1].Installed = true);
         Assert.InRange(DateTime.UtcNow - alpha.BackupLastModified!.Value.ToUniversalTime(), TimeSpan.FromHours(2), TimeSpan.FromHours(4));
         Assert.Empty(gamma.Domains);
 

@@ -25,6 +25,7 @@ public class Plugin : ReactiveObject
         set
         {
             this.RaiseAndSetIfChanged(ref _installed, value);
+            this.RaisePropertyChanged(nameof(Icon));
         }
     }
 

@@ -142,11 +142,11 @@ namespace DorneVel.Plugins.HetznerServer.ViewModels
             _settingsManager = (SettingsManager)Ioc.Default.GetService<ISettingsManager>();
 
 
-            // Pipeline from the service cache to the bound collection: sort by ServerId, then
-            // filter on the current search text. The filter reads _searchText when each item is
+            // Pipeline from the service cache to the bound collection: filter on the current
+            // search text, then sort by ServerId. The filter reads _searchText when each item is
             // evaluated, which is why SearchText calls Refresh on the cache after changing it.
             ServerService.SourceCache.Connect()
-                .Sort(SortExpressionComparer<Models.Server>.Ascending(t => t.ServerId), SortOptimisations.None, 100)                .Filter(x => x.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.ServerId.ToString().Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.Domains.Count(d=> d.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase)) > 0)
+                .Filter(x => x.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.ServerId.ToString().Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.Domains.Count(d=> d.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase)) > 0)                .Sort(SortExpressionComparer<Models.Server>.Ascending(t => t.ServerId), SortOptimisations.None, 100)
                 .Bind(out _server)
                 .Subscribe();
         }
@@ -193,7 +193,7 @@ namespace DorneVel.Plugins.HetznerServer.ViewModels
         /// </summary>
         public void SSH(Models.Server server)
         {
-            Process process = new Process
+            using Process process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -211,7 +211,7 @@ namespace DorneVel.Plugins.HetznerServer.ViewModels
         /// </summary>
         public void SCP(Models.Server server)
         {
-            Process process = new Process
+            using Process process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
