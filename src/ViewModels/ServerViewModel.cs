@@ -146,7 +146,8 @@ namespace DorneVel.Plugins.HetznerServer.ViewModels
             // search text, then sort by ServerId. The filter reads _searchText when each item is
             // evaluated, which is why SearchText calls Refresh on the cache after changing it.
             ServerService.SourceCache.Connect()
-                .Filter(x => x.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.ServerId.ToString().Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.Domains.Count(d=> d.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase)) > 0)                .Sort(SortExpressionComparer<Models.Server>.Ascending(t => t.ServerId), SortOptimisations.None, 100)
+                .Filter(x => x.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.ServerId.ToString().Contains(_searchText, StringComparison.OrdinalIgnoreCase) || x.Domains.Count(d=> d.Name.Contains(_searchText, StringComparison.OrdinalIgnoreCase)) > 0)
+                .Sort(SortExpressionComparer<Models.Server>.Ascending(t => t.ServerId), SortOptimisations.None, 100)
                 .Bind(out _server)
                 .Subscribe();
         }
