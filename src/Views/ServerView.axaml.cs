@@ -49,7 +49,7 @@ public partial class ServerView : UserControl
             {
                 // The launch runs posted to the UI thread so the event handler returns at once;
                 // its result is not checked.
-                var success = await TopLevel.GetTopLevel(this)!.Launcher.LaunchUriAsync(linkUri);
+                await TopLevel.GetTopLevel(this)!.Launcher.LaunchUriAsync(linkUri);
             });
     }
 }
